@@ -1,0 +1,11 @@
+namespace EVDANO.Reports
+{
+    using DevExpress.XtraReports.UI;
+
+    internal class temp
+    {
+        public void DoSth()
+        {
+        }
+    }
+}

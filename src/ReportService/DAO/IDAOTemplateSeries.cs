@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using EVDANO.Reports;
+
+namespace EVDANO.Reports.DAO
+{
+    internal interface IDAOTemplateSeries
+    {
+        List<EntityReportSeries> ReadAll();
+    }
+}
