@@ -1,8 +1,8 @@
 using System;
 using System.IO;
 using System.Configuration;
-using NE.DAC;
-using NE.Common;
+using EVDANO.DAC;
+using EVDANO.Common;
 
 
 namespace EVDANO.Reports

@@ -2,6 +2,13 @@ using System.Collections.Generic;
 using System.Data;
 namespace EVDANO.Reports
 {
+    /// <summary>
+    /// 报表服务契约
+    /// </summary>
+    public interface IReportService : IReportManagerDAC, System.IDisposable
+    {
+    }
+
     public interface IReportManagerDAC
     {
         #region 提供报表管理工具相关服务

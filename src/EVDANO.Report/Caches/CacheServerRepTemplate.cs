@@ -1,7 +1,6 @@
-using NE.Common;
-using NE.Common.Cache;
-using NE.DAC;
-using NE.DAC.QueryCore;
+using EVDANO.Common;
+using EVDANO.Common.Cache;
+using EVDANO.DAC;
 using EVDANO.Reports.Implement;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-using NE.DAC.EntityCore;
+using EVDANO.DAC.EntityCore;
 using System;
 using System.Data;
 

@@ -4,7 +4,6 @@ using System.Text;
 using DevExpress.XtraReports.UI;
 using EVDANO.DAC;
 using EVDANO.Common;
-using DevExpress.XtraReports.Serialization;
 using EVDANO.Reports.Implement;
 using System.Drawing.Printing;
 

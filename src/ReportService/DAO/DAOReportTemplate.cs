@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using EVDANO.DAC;
 using System.Data;
-using EVDANO.Common.SqlParser;
 
 namespace EVDANO.Reports.DAO
 {

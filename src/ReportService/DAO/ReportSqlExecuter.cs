@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using EVDANO.Common.SqlParser;
 using System.Data;
 using EVDANO.DAC;
 

@@ -1,5 +1,5 @@
-using NE.DAC;
-using NE.DAC.EntityCore;
+using EVDANO.DAC;
+using EVDANO.DAC.EntityCore;
 using System;
 using System.Collections.Generic;
 

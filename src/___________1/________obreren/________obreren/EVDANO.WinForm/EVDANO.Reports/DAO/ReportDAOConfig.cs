@@ -1,4 +1,4 @@
-using NE.DAC;
+using EVDANO.DAC;
 using System;
 using System.Configuration;
 

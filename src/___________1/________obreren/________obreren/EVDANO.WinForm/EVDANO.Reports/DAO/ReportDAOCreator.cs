@@ -1,4 +1,4 @@
-using NE.Common;
+using EVDANO.Common;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -47,7 +47,7 @@ namespace EVDANO.Reports.DAO
         /// <typeparam name="T">数据访问对象的接口类型</typeparam>
         /// <param name="transaction">访问数据库所使用的数据访问对象的事务</param>
         /// <returns>返回数据访问对象的类型实例</returns>
-        public static T CreateDataMap<T>(NE.DAC.DbTransactionEx transaction) where T : class
+        public static T CreateDataMap<T>(EVDANO.DAC.DbTransactionEx transaction) where T : class
         {
             T dataMap = null;
             string key = typeof(T).FullName;
@@ -55,13 +55,13 @@ namespace EVDANO.Reports.DAO
             {
                 switch (key)
                 {
-                    case "NE.Reports.DAO.IDAOReport":
+                    case "EVDANO.Reports.DAO.IDAOReport":
                         dataMap = (T)(new DAOReport() as T);
                         break;
-                    case "NE.Reports.DAO.IDAOReportTemplate":
+                    case "EVDANO.Reports.DAO.IDAOReportTemplate":
                         dataMap = (T)(new DAOReportTemplate() as T);
                         break;
-                    case "NE.Reports.DAO.IDAOTemplateSeries":
+                    case "EVDANO.Reports.DAO.IDAOTemplateSeries":
                         dataMap = (T)(new DAOTemplateSeries() as T);
                         break;
                 }
@@ -70,13 +70,13 @@ namespace EVDANO.Reports.DAO
             {
                 switch (key)
                 {
-                    case "NE.Reports.DAO.IDAOReport":
+                    case "EVDANO.Reports.DAO.IDAOReport":
                         dataMap = (T)(new DAOReportOra() as T);
                         break;
-                    case "NE.Reports.DAO.IDAOReportTemplate":
+                    case "EVDANO.Reports.DAO.IDAOReportTemplate":
                         dataMap = (T)(new DAOReportTemplateOra() as T);
                         break;
-                    case "NE.Reports.DAO.IDAOTemplateSeries":
+                    case "EVDANO.Reports.DAO.IDAOTemplateSeries":
                         dataMap = (T)(new DAOTemplateSeriesOra() as T);
                         break;
                 }
@@ -98,13 +98,13 @@ namespace EVDANO.Reports.DAO
             {
                 switch (key)
                 {
-                    case "NE.Reports.DAO.IDAOReport":
+                    case "EVDANO.Reports.DAO.IDAOReport":
                         dataMap = (T)(new DAOReport() as T);
                         break;
-                    case "NE.Reports.DAO.IDAOReportTemplate":
+                    case "EVDANO.Reports.DAO.IDAOReportTemplate":
                         dataMap = (T)(new DAOReportTemplate() as T);
                         break;
-                    case "NE.Reports.DAO.IDAOTemplateSeries":
+                    case "EVDANO.Reports.DAO.IDAOTemplateSeries":
                         dataMap = (T)(new DAOTemplateSeries() as T);
                         break;
                 }
@@ -113,13 +113,13 @@ namespace EVDANO.Reports.DAO
             {
                 switch (key)
                 {
-                    case "NE.Reports.DAO.IDAOReport":
+                    case "EVDANO.Reports.DAO.IDAOReport":
                         dataMap = (T)(new DAOReportOra() as T);
                         break;
-                    case "NE.Reports.DAO.IDAOReportTemplate":
+                    case "EVDANO.Reports.DAO.IDAOReportTemplate":
                         dataMap = (T)(new DAOReportTemplateOra() as T);
                         break;
-                    case "NE.Reports.DAO.IDAOTemplateSeries":
+                    case "EVDANO.Reports.DAO.IDAOTemplateSeries":
                         dataMap = (T)(new DAOTemplateSeriesOra() as T);
                         break;
                 }

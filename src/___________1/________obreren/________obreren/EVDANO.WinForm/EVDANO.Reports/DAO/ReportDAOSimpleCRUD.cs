@@ -1,4 +1,4 @@
-using NE.DAC;
+using EVDANO.DAC;
 using System;
 using System.Collections.Generic;
 
@@ -31,7 +31,7 @@ namespace EVDANO.Reports.DAO
             }
             catch (Exception exc)
             {
-                NE.Common.Logger.LogException("插入数据失败", exc);
+                EVDANO.Common.Logger.LogException("插入数据失败", exc);
                 throw;
             }
         }
@@ -48,7 +48,7 @@ namespace EVDANO.Reports.DAO
             }
             catch (Exception exc)
             {
-                NE.Common.Logger.LogException("更新数据失败", exc);
+                EVDANO.Common.Logger.LogException("更新数据失败", exc);
                 throw;
             }
         }
@@ -64,7 +64,7 @@ namespace EVDANO.Reports.DAO
             }
             catch (Exception exc)
             {
-                NE.Common.Logger.LogException("删除数据失败", exc);
+                EVDANO.Common.Logger.LogException("删除数据失败", exc);
                 throw;
             }
         }

@@ -333,7 +333,7 @@ namespace EVDANO.Reports
             var table = report.DataSource as System.Data.DataTable;
             if (table != null)
             {
-                NE.Common.Misc.DataTableToExcel.Export(table, filePath);
+                EVDANO.Common.Misc.DataTableToExcel.Export(table, filePath);
             }
         }
 
