@@ -27,12 +27,12 @@ namespace EVDANO.Reports
         /// <summary>
         /// 数据集名称
         /// </summary>
-        [EntityPropMapping(DBColumnName = "tmp_sername", DbType = DbType.AnsiString, IsPrimaryKey = false, IsDBGenerate = false)]
+        [EntityPropMapping(DBColumnName = "tmp_sername", DbType = DbType.AnsiString, IsPrimaryKey = true, IsDBGenerate = false)]
         public string tmp_sername { get; set; }
         /// <summary>
         /// 模板版本
         /// </summary>
-        [EntityPropMapping(DBColumnName = "tmp_verison", DbType = DbType.Int32, IsPrimaryKey = false, IsDBGenerate = false)]
+        [EntityPropMapping(DBColumnName = "tmp_verison", DbType = DbType.Int32, IsPrimaryKey = true, IsDBGenerate = false)]
         public int tmp_verison { get; set; }
         /// <summary>
         /// 报表系统

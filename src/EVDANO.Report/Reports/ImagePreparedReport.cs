@@ -9,29 +9,38 @@ namespace EVDANO.Reports
     {
         private XPreparedReport devWrappedReport;
 
+        internal ImagePreparedReport(XPreparedReport report)
+        {
+            this.devWrappedReport = report;
+            report.BeforePrint += (sender, e) => this.OnBeforePrint();
+            report.PrintProgressEvent += this.OnPrintProgress;
+            report.AfterPrint += (sender, e) => this.OnAfterPrint();
+        }
+
         public override void Print(string printerName)
         {
-            throw new NotImplementedException();
+            this.devWrappedReport.Print(printerName);
         }
 
         public override int PagesCount
         {
-            get { throw new NotImplementedException(); }
+            get { return this.devWrappedReport.PagesCount; }
         }
 
         protected override object _repObject
         {
-            get { throw new NotImplementedException(); }
+            get { return this.devWrappedReport.ReportObject; }
         }
 
         protected override ReportExporter _exporter
         {
-            get { throw new NotImplementedException(); }
+            get { return this.devWrappedReport.Exporter; }
         }
 
         protected override void AppendReportPages(PreparedReport report)
         {
-            throw new NotImplementedException();
+            ImagePreparedReport image = report as ImagePreparedReport;
+            this.devWrappedReport.AppendReport(image != null ? image.devWrappedReport : report);
         }
 
         public override EnumReportSystem ReportSystem
@@ -41,18 +50,18 @@ namespace EVDANO.Reports
 
         public override void Print()
         {
-            throw new NotImplementedException();
+            this.devWrappedReport.Print();
         }
 
         public override bool ShowPrintMarginsWarning
         {
             get
             {
-                throw new NotImplementedException();
+                return this.devWrappedReport.ShowPrintMarginsWarning;
             }
             set
             {
-                throw new NotImplementedException();
+                this.devWrappedReport.ShowPrintMarginsWarning = value;
             }
         }
     }

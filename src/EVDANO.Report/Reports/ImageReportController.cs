@@ -7,26 +7,42 @@ namespace EVDANO.Reports
     /// </summary>
     public class ImageReportController : ReportController
     {
+        private ImageReportTemplate template = new ImageReportTemplate();
+
         protected override object RepObj
         {
-            get { throw new NotImplementedException(); }
-            set { throw new NotImplementedException(); }
+            get { return this.template; }
+            set { this.template = value as ImageReportTemplate; }
+        }
+
+        /// <summary>
+        /// 图片数据：含 byte[] 列 image 的 Table1
+        /// </summary>
+        public override object DataSource
+        {
+            get { return this.template.DataSource; }
+            set { this.template.DataSource = value; }
         }
 
         protected override PreparedReport BuildPreparedReport()
         {
-            throw new NotImplementedException();
+            this.template.CreateDocument();
+            foreach (ReportController repCtrl in this.AppendedReport)
+            {
+                this.template.Pages.AddRange((repCtrl.BuildReport().ReportObject as DevExpress.XtraReports.UI.XtraReport).Pages);
+            }
+            return new ImagePreparedReport(new XPreparedReport(this.template));
         }
 
 
         public override void AddSubReport(string key, ReportController subReportController, ReportRelation relation)
         {
-            throw new NotImplementedException();
+            throw new NotSupportedException();
         }
 
         public override void AppendReport(ReportController repController)
         {
-            throw new NotImplementedException();
+            this.AppendedReport.Add(repController);
         }
         /// <summary>
         /// 不支持保存模板

@@ -184,14 +184,14 @@ namespace EVDANO.Reports
 
         public override void AddSubReport(String key, ReportController subReportController, ReportRelation relation)
         {
-            if (relation != null)
-            {
-                InnerReportRelation.Add(key, relation);
-            }
-
             if (key == "loop")
             {
                 key = "loop" + this.SubReport.Keys.Count.ToString();
+            }
+
+            if (relation != null)
+            {
+                InnerReportRelation.Add(key, relation);
             }
 
             this.SubReport.Add(key, subReportController);

@@ -392,9 +392,7 @@ namespace EVDANO.Reports
         {
             if (report != null && report.Pages.Count > 0)
             {
-                var rand = System.Windows.Forms.Application.StartupPath + "\\exporttemp.pdf";
-                report.ExportToPdf(rand);
-                File.Exists(rand);
+                report.ExportToRtf(filePath);
             }
         }
 
