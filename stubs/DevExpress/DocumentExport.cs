@@ -6,7 +6,6 @@ using System.Drawing.Drawing2D;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Text;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
@@ -127,7 +126,7 @@ namespace DevExpress.XtraPrinting
                 {
                     if (line.Image == null)
                     {
-                        html.Append("<div>").Append(string.Join("&nbsp;&nbsp;", line.Cells.Select(WebUtility.HtmlEncode))).Append("</div>\n");
+                        html.Append("<div>").Append(string.Join("&nbsp;&nbsp;", line.Cells.Select(c => c.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;")))).Append("</div>\n");
                     }
                     else
                     {

@@ -4,7 +4,9 @@ using System.Configuration;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using DevExpress.XtraReports.UI;
 using Mono.Data.Sqlite;
 using Xunit;
@@ -71,7 +73,7 @@ namespace EVDANO.Reports.Tests
         protected string SaveTemplate(string name, params string[] subreports)
         {
             ReportController ctrl = new XReportControllerFactory().New();
-            DetailBand detail = new DetailBand { Name = "Detail", HeightF = 25 };
+            DetailBand detail = new DetailBand { Name = "detailBand1", HeightF = 25 };
             detail.Controls.AddRange(subreports.Select(s => (XRControl)new XRSubreport { Name = s, WidthF = 600, HeightF = 25 }).ToArray());
             ((XtraReport)ctrl.ReportObject).Bands.Add(detail);
             string path = Path.Combine(this.Dir, name + ".repx");
@@ -79,9 +81,20 @@ namespace EVDANO.Reports.Tests
             return path;
         }
 
-        protected static string Html(PreparedReport report)
+        /// <summary>
+        /// 文档各行（经 HTML 导出读出，各值以空格分隔）
+        /// </summary>
+        protected static List<string> Lines(PreparedReport report)
         {
-            return Encoding.UTF8.GetString(report.Exporter.ExportToHtml());
+            string html = Encoding.UTF8.GetString(report.Exporter.ExportToHtml());
+            return Regex.Matches(html, "<div>(.*?)</div>").Cast<Match>().Select(m => WebUtility.HtmlDecode(m.Groups[1].Value.Replace("&nbsp;&nbsp;", " "))).ToList();
+        }
+
+        protected ReportController LoadTemplate(string name, object data, params string[] subreports)
+        {
+            ReportController ctrl = new XReportControllerFactory().Load(this.SaveTemplate(name, subreports), null);
+            ctrl.DataSource = data;
+            return ctrl;
         }
 
         protected static DataTable Table(params object[] rows)
