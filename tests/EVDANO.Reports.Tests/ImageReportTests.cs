@@ -57,6 +57,11 @@ namespace EVDANO.Reports.Tests
             other.DataSource = Images(Color.Black);
             report.AppendReport(other.BuildReport());
             Assert.Equal(3, report.PagesCount);
+
+            ReportController appending = new ImageReportControllerFactory().New();
+            appending.DataSource = Images(Color.Red);
+            appending.AppendReport(other);
+            Assert.Equal(2, appending.BuildReport().PagesCount);
             Assert.Throws<System.NotSupportedException>(() => ctrl.SaveTemplate("any.repx"));
         }
     }
