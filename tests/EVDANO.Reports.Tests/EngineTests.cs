@@ -156,10 +156,15 @@ namespace EVDANO.Reports.Tests
             Assert.Equal(new[] { "1 甲", "2 乙", "3 丙" }, Lines(report));
         }
 
+        private PreparedReport TwoPageReport()
+        {
+            return this.LoadTemplate("rep", Table(Enumerable.Range(1, 60).SelectMany(i => new object[] { i, "行" + i }).ToArray())).BuildReport();
+        }
+
         [Fact]
         public void Print_RaisesBeforePrintEachPagesProgressAndAfterPrint()
         {
-            PreparedReport report = this.LoadTemplate("rep", Table(Enumerable.Range(1, 60).SelectMany(i => new object[] { i, "行" + i }).ToArray())).BuildReport();
+            PreparedReport report = this.TwoPageReport();
             List<string> events = new List<string>();
             report.BeforePrint += (s, e) => events.Add("before");
             report.PrintProgressEvent += (s, e) => events.Add("page" + e.PageIndex);
@@ -168,11 +173,6 @@ namespace EVDANO.Reports.Tests
             report.Print("打印机");
             Assert.Equal(2, report.PagesCount);
             Assert.Equal(new[] { "before", "page0", "page1", "after" }, events);
-        }
-
-        private PreparedReport TwoPageReport()
-        {
-            return this.LoadTemplate("rep", Table(Enumerable.Range(1, 60).SelectMany(i => new object[] { i, "行" + i }).ToArray())).BuildReport();
         }
 
         [Fact]
