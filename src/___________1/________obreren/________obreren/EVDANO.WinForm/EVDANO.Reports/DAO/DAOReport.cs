@@ -216,11 +216,13 @@ order by tmp_verison desc", EntityAnaliser.DefaultSchema);
         /// </summary>
         public bool Exist(string rep_name, string ser_name, int version)
         {
-            string sqlSelect = string.Format(@"select rep_name from {0}SYS_REPORT_TEMPLATE where rep_name = ? ", EntityAnaliser.DefaultSchema);
+            string sqlSelect = string.Format(@"select rep_name from {0}SYS_REPORT_TEMPLATE where rep_name = ? and tmp_sername = ? and tmp_verison = ? ", EntityAnaliser.DefaultSchema);
 
             SqlHelper helper = GetSqlHelper();
             DbCommandEx cmd = helper.CreateCommandEx(sqlSelect);
             cmd.AddParameterValue(rep_name, System.Data.DbType.String);
+            cmd.AddParameterValue(ser_name, System.Data.DbType.String);
+            cmd.AddParameterValue(version, System.Data.DbType.Int32);
 
 
             return helper.ExecuteScalar(cmd) != null;
