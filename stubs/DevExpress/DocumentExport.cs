@@ -15,27 +15,47 @@ namespace DevExpress.XtraPrinting
     internal static class DocumentExport
     {
         /// <summary>
-        /// PDF：每页一个 PDF 页，各行为文本（Helvetica，非 ASCII 字符写作 ?）
+        /// PDF：每页一个 PDF 页，各行为文本（不嵌入的 STSong-Light，UniGB-UCS2-H 编码，中文照常显示），图片按其位置与大小画出
         /// </summary>
         public static void WritePdf(List<Page> pages, Stream stream)
         {
             List<string> objects = new List<string>();
+            List<string> images = new List<string>();
+            Encoding latin = Encoding.GetEncoding("iso-8859-1");
             objects.Add("<< /Type /Catalog /Pages 2 0 R >>");
-            objects.Add("<< /Type /Pages /Kids [" + string.Join(" ", pages.Select((p, i) => (4 + i * 2) + " 0 R")) + "] /Count " + pages.Count + " >>");
-            objects.Add("<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>");
+            objects.Add("<< /Type /Pages /Kids [" + string.Join(" ", pages.Select((p, i) => (6 + i * 2) + " 0 R")) + "] /Count " + pages.Count + " >>");
+            objects.Add("<< /Type /Font /Subtype /Type0 /BaseFont /STSong-Light /Encoding /UniGB-UCS2-H /DescendantFonts [4 0 R] >>");
+            objects.Add("<< /Type /Font /Subtype /CIDFontType0 /BaseFont /STSong-Light /CIDSystemInfo << /Registry (Adobe) /Ordering (GB1) /Supplement 2 >> /FontDescriptor 5 0 R /DW 1000 /W [1 [250] 2 95 500] >>");
+            objects.Add("<< /Type /FontDescriptor /FontName /STSong-Light /Flags 4 /FontBBox [0 -200 1000 900] /ItalicAngle 0 /Ascent 880 /Descent -120 /CapHeight 700 /StemV 80 >>");
             foreach (Page page in pages)
             {
                 float k = 72f / 100f;
                 StringBuilder content = new StringBuilder();
-                foreach (PageLine line in page.Lines.Where(l => l.Cells != null))
+                StringBuilder xobjects = new StringBuilder();
+                foreach (PageLine line in page.Lines.Where(l => l.Cells != null || l.Image != null))
                 {
-                    string text = new string(line.Text.Select(c => c < 32 || c > 126 ? '?' : c).ToArray()).Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)");
-                    content.AppendFormat(CultureInfo.InvariantCulture, "BT /F1 9 Tf {0:0.##} {1:0.##} Td ({2}) Tj ET\n", (page.Left + line.Left) * k, (page.Height - page.Top - line.Top - 16) * k, text);
+                    if (line.Image != null)
+                    {
+                        using (MemoryStream input = new MemoryStream(line.Image))
+                        using (Image image = Image.FromStream(input))
+                        using (MemoryStream jpeg = new MemoryStream())
+                        {
+                            image.Save(jpeg, System.Drawing.Imaging.ImageFormat.Jpeg);
+                            images.Add(string.Format("<< /Type /XObject /Subtype /Image /Width {0} /Height {1} /ColorSpace /DeviceRGB /BitsPerComponent 8 /Filter /DCTDecode /Length {2} >>\nstream\n{3}\nendstream", image.Width, image.Height, jpeg.Length, latin.GetString(jpeg.ToArray())));
+                        }
+                        xobjects.AppendFormat("/Im{0} {1} 0 R ", images.Count, 5 + pages.Count * 2 + images.Count);
+                        content.AppendFormat(CultureInfo.InvariantCulture, "q {0:0.##} 0 0 {1:0.##} {2:0.##} {3:0.##} cm /Im{4} Do Q\n", line.Width * k, line.Height * k, (page.Left + line.Left) * k, (page.Height - page.Top - line.Top - line.Height) * k, images.Count);
+                    }
+                    else
+                    {
+                        string text = string.Concat(Encoding.BigEndianUnicode.GetBytes(line.Text.Select(c => c < 32 ? '?' : c).ToArray()).Select(b => b.ToString("X2")));
+                        content.AppendFormat(CultureInfo.InvariantCulture, "BT /F1 9 Tf {0:0.##} {1:0.##} Td <{2}> Tj ET\n", (page.Left + line.Left) * k, (page.Height - page.Top - line.Top - 16) * k, text);
+                    }
                 }
-                objects.Add(string.Format(CultureInfo.InvariantCulture, "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 {0:0.##} {1:0.##}] /Resources << /Font << /F1 3 0 R >> >> /Contents {2} 0 R >>", page.Width * k, page.Height * k, objects.Count + 2));
+                objects.Add(string.Format(CultureInfo.InvariantCulture, "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 {0:0.##} {1:0.##}] /Resources << /Font << /F1 3 0 R >> /XObject << {3}>> >> /Contents {2} 0 R >>", page.Width * k, page.Height * k, objects.Count + 2, xobjects));
                 objects.Add("<< /Length " + content.Length + " >>\nstream\n" + content + "endstream");
             }
-            Encoding latin = Encoding.GetEncoding("iso-8859-1");
+            objects.AddRange(images);
             StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
             List<int> offsets = new List<int>();
             for (int i = 0; i < objects.Count; i++)

@@ -182,6 +182,7 @@ namespace EVDANO.Reports.Tests
             string path = Path.Combine(this.Dir, "out");
             exporter.SaveAsPDF(path + ".pdf");
             Assert.Contains("/Count 2", File.ReadAllText(path + ".pdf"));
+            Assert.Contains("<003100200020884C0031>", File.ReadAllText(path + ".pdf"));
             exporter.SaveAsImage(path + ".png", ImageFormat.Png);
             Assert.True(File.Exists(path + "_001.Png") && File.Exists(path + "_002.Png"));
             this.LoadTemplate("one", Table(1, "甲")).BuildReport().Exporter.SaveAsImage(path + ".jpg", ImageFormat.Jpeg);

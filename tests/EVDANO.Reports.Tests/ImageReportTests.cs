@@ -3,6 +3,8 @@ using System.Data;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace EVDANO.Reports.Tests
@@ -47,6 +49,9 @@ namespace EVDANO.Reports.Tests
             Assert.Equal(Color.Red.ToArgb(), Pixel(pages[0], 400, 280).ToArgb());
             Assert.Equal(Color.Lime.ToArgb(), Pixel(pages[0], 400, 840).ToArgb());
             Assert.Equal(Color.Blue.ToArgb(), Pixel(pages[1], 400, 280).ToArgb());
+            string pdf = Encoding.GetEncoding("iso-8859-1").GetString(report.Exporter.ExportToPDF());
+            Assert.Equal(3, Regex.Matches(pdf, "/Subtype /Image .*/Filter /DCTDecode").Count);
+            Assert.Equal(3, Regex.Matches(pdf, @"cm /Im\d Do Q").Count);
 
             List<int> printed = new List<int>();
             report.PrintProgressEvent += (s, e) => printed.Add(e.PageIndex);
