@@ -52,6 +52,13 @@ namespace EVDANO.Reports.Tests
             XReportController ctrl = (XReportController)this.Manager.GetReportController("rep", "默认");
             Assert.NotNull(ctrl.ReportObject.FindControl("rep_1", true));
             Assert.Throws<FileNotFoundException>(() => this.Manager.GetReportController("none", "默认"));
+
+            this.SaveReport("ver", "select 1");
+            this.SaveTemplate("ver#2", "ver_2");
+            this.Manager.UploadReport("ver", "默认", 2);
+            File.Delete(Path.Combine(this.Dir, "ver#2.repx"));
+            this.Manager.DownloadReport("ver");
+            Assert.NotNull(((XReportController)this.Manager.GetReportController("ver", "默认")).ReportObject.FindControl("ver_2", true));
         }
 
         [Fact]
@@ -140,6 +147,7 @@ namespace EVDANO.Reports.Tests
             master.AddSubReport("loop", this.LoadTemplate("b", Table(2, "第二")), relation);
             master.AddSubReport("loop", this.LoadTemplate("c", Table(1, "第三")), null);
 
+            Assert.Equal(new[] { "1 主", "1 第一", "1 第三" }, Lines(master.BuildReport()));
             Assert.Equal(new[] { "1 主", "1 第一", "1 第三" }, Lines(master.BuildReport()));
         }
 

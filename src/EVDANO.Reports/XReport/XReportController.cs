@@ -112,20 +112,26 @@ namespace EVDANO.Reports
                     PreparedReport repObj = this.SubReport[key].BuildReport();
                     if (repKey == "loop")
                     {
-                        XRSubreport nSubRep = new XRSubreport();
-                        subRep.Parent.Controls.Add(nSubRep);
+                        XRSubreport nSubRep = this.internalReportObject.FindControl(key, true) as XRSubreport;
+                        if (nSubRep == null)
+                        {
+                            nSubRep = new XRSubreport();
+                            subRep.Parent.Controls.Add(nSubRep);
+                        }
                         nSubRep.WidthF = subRep.WidthF;
                         nSubRep.HeightF = subRep.HeightF;
                         nSubRep.LeftF = subRep.LeftF;
                         nSubRep.TopF = subRep.TopF + subRep.HeightF * pageIndex;
                         nSubRep.Name = key;
                         nSubRep.ReportSource = repObj.ReportObject as XtraReport;
+                        nSubRep.BeforePrint -= new System.Drawing.Printing.PrintEventHandler(subRep_BeforePrint);
                         nSubRep.BeforePrint += new System.Drawing.Printing.PrintEventHandler(subRep_BeforePrint);
                         pageIndex++;
                     }
                     else
                     {
                         subRep.ReportSource = repObj.ReportObject as XtraReport;
+                        subRep.BeforePrint -= new System.Drawing.Printing.PrintEventHandler(subRep_BeforePrint);
                         subRep.BeforePrint += new System.Drawing.Printing.PrintEventHandler(subRep_BeforePrint);
                     }
                 }

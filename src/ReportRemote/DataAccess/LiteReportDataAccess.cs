@@ -138,7 +138,7 @@ namespace EVDANO.Reports.Implement
         {
             List<EntityReport> lstResult = new List<EntityReport>();
             string repPath = Path.Combine(LocalReportDir, rep_name + ".repx");
-            if (Directory.Exists(ReportConfig.LocalReportDir))
+            if (Directory.Exists(LocalReportDir))
             {
                 if (File.Exists(repPath))
                 {

@@ -129,6 +129,19 @@ namespace EVDANO.Reports
 
             int version = 0;
             string fileName = GenerateReportFileName(rep_name, ser_name, version, EnumReportSystem.XtraReport);
+            if (!File.Exists(Path.Combine(LocalReportDir, fileName)) && Directory.Exists(LocalReportDir))
+            {
+                //没有0版本的模板时，使用下载的最高版本
+                foreach (string file in Directory.GetFiles(LocalReportDir, rep_name + "#*.repx"))
+                {
+                    int fileVersion;
+                    if (int.TryParse(Path.GetFileNameWithoutExtension(file).Substring(rep_name.Length + 1), out fileVersion) && fileVersion > version)
+                    {
+                        version = fileVersion;
+                    }
+                }
+                fileName = GenerateReportFileName(rep_name, ser_name, version, EnumReportSystem.XtraReport);
+            }
 
             if (forceUseCacheRepTemp)
             {
@@ -220,7 +233,7 @@ namespace EVDANO.Reports
             }
             else
             {
-                object data = GetRepDataSourceEvent(mainRep.rep_name);
+                object data = GetRepDataSourceEvent(mainRep.rep_name) ?? GetReportMutDataSource(mainRep.rep_name, pars);
                 if (HandleReportDataEvent != null)
                 {
                     HandleReportDataEvent(data);
@@ -258,7 +271,7 @@ namespace EVDANO.Reports
                         }
                         else
                         {
-                            object data = GetRepDataSourceEvent(reports[i].rep_name);
+                            object data = GetRepDataSourceEvent(reports[i].rep_name) ?? GetReportMutDataSource(reports[i].rep_name, pars);
                             if (HandleReportDataEvent != null)
                             {
                                 HandleReportDataEvent(data);

@@ -219,8 +219,7 @@ namespace EVDANO.Reports
             {
                 throw new Exception("保存路径不能为空");
             }
-            int index = filePath.LastIndexOf(".");
-            string ext = filePath.Substring(index);
+            string ext = Path.GetExtension(filePath);
 
             ImageExportOptions options = new ImageExportOptions();
             options.ExportMode = ImageExportMode.SingleFilePageByPage;
@@ -234,7 +233,7 @@ namespace EVDANO.Reports
                 pageRange = pageRange.PadLeft(3, '0');
                 string file = this.report.Pages.Count == 1 ? filePath :
                     string.Format("{0}_{1}.{2}",
-                     filePath.Replace(ext, ""),
+                     filePath.Substring(0, filePath.Length - ext.Length),
                      pageRange,
                      format.Equals(System.Drawing.Imaging.ImageFormat.Jpeg)
                      ? "jpg" : format.ToString());
