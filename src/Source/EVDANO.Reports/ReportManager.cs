@@ -238,14 +238,7 @@ namespace EVDANO.Reports
                 {
                     HandleReportDataEvent(data);
                 }
-                if (data == null)
-                {
-                    mainCtrl.DataSource = GetReportMutDataSource(mainRep.rep_name, pars);
-                }
-                else
-                {
-                    mainCtrl.DataSource = data;
-                }
+                mainCtrl.DataSource = data;
             }
 
             for (int i = 0; i < reports.Count; i++)
@@ -276,14 +269,7 @@ namespace EVDANO.Reports
                             {
                                 HandleReportDataEvent(data);
                             }
-                            if (data == null)
-                            {
-                                subCtrl.DataSource = GetReportMutDataSource(reports[i].rep_name, pars);
-                            }
-                            else
-                            {
-                                subCtrl.DataSource = data;
-                            }
+                            subCtrl.DataSource = data;
                         }
                         mainCtrl.AddSubReport(reports[i].rep_name, subCtrl, null);
                         AddLoopSubReport(reports[i].rep_name, subCtrl, reports, pars, ser_name, forceUseCacheRepTemp);
