@@ -1,0 +1,10 @@
+using EVDANO.DAC;
+
+namespace EVDANO.Reports.DAO
+{
+    internal enum ReportDBVersion
+    {
+        SqlServer,
+        Oracle
+    }
+}
