@@ -28,18 +28,18 @@ namespace EVDANO.Reports.DAO
             string appDataBaseVersion = ConfigurationSettings.AppSettings["AppDataBaseVersion"];
             if (appDataBaseVersion == "Oracle")
             {
-                BDVersion = ReportDBVersion.Oracle;
+                DBVersion = ReportDBVersion.Oracle;
             }
             else
             {
-                BDVersion = ReportDBVersion.SqlServer;
+                DBVersion = ReportDBVersion.SqlServer;
             }
         }
 
         /// <summary>
         /// 获取或设置当前的数据库版本
         /// </summary>
-        static ReportDBVersion BDVersion { get; set; }
+        static ReportDBVersion DBVersion { get; set; }
 
         /// <summary>
         /// 根据指定的数据访问对象接口类型及数据库版本创建一个数据访问对象接口实例
@@ -51,18 +51,18 @@ namespace EVDANO.Reports.DAO
         {
             T dataMap = null;
             string key = typeof(T).FullName;
-            if (BDVersion == ReportDBVersion.SqlServer)
+            if (DBVersion == ReportDBVersion.SqlServer)
             {
                 switch (key)
                 {
                     case "EVDANO.Reports.DAO.IDAOReport":
-                        dataMap = (T)(new DAOReport() as T);
+                        dataMap = new DAOReport() as T;
                         break;
                     case "EVDANO.Reports.DAO.IDAOReportTemplate":
-                        dataMap = (T)(new DAOReportTemplate() as T);
+                        dataMap = new DAOReportTemplate() as T;
                         break;
                     case "EVDANO.Reports.DAO.IDAOTemplateSeries":
-                        dataMap = (T)(new DAOTemplateSeries() as T);
+                        dataMap = new DAOTemplateSeries() as T;
                         break;
                 }
             }
@@ -71,13 +71,13 @@ namespace EVDANO.Reports.DAO
                 switch (key)
                 {
                     case "EVDANO.Reports.DAO.IDAOReport":
-                        dataMap = (T)(new DAOReportOra() as T);
+                        dataMap = new DAOReportOra() as T;
                         break;
                     case "EVDANO.Reports.DAO.IDAOReportTemplate":
-                        dataMap = (T)(new DAOReportTemplateOra() as T);
+                        dataMap = new DAOReportTemplateOra() as T;
                         break;
                     case "EVDANO.Reports.DAO.IDAOTemplateSeries":
-                        dataMap = (T)(new DAOTemplateSeriesOra() as T);
+                        dataMap = new DAOTemplateSeriesOra() as T;
                         break;
                 }
             }
@@ -94,18 +94,18 @@ namespace EVDANO.Reports.DAO
         {
             T dataMap = null;
             string key = typeof(T).FullName;
-            if (BDVersion == ReportDBVersion.SqlServer)
+            if (DBVersion == ReportDBVersion.SqlServer)
             {
                 switch (key)
                 {
                     case "EVDANO.Reports.DAO.IDAOReport":
-                        dataMap = (T)(new DAOReport() as T);
+                        dataMap = new DAOReport() as T;
                         break;
                     case "EVDANO.Reports.DAO.IDAOReportTemplate":
-                        dataMap = (T)(new DAOReportTemplate() as T);
+                        dataMap = new DAOReportTemplate() as T;
                         break;
                     case "EVDANO.Reports.DAO.IDAOTemplateSeries":
-                        dataMap = (T)(new DAOTemplateSeries() as T);
+                        dataMap = new DAOTemplateSeries() as T;
                         break;
                 }
             }
@@ -114,13 +114,13 @@ namespace EVDANO.Reports.DAO
                 switch (key)
                 {
                     case "EVDANO.Reports.DAO.IDAOReport":
-                        dataMap = (T)(new DAOReportOra() as T);
+                        dataMap = new DAOReportOra() as T;
                         break;
                     case "EVDANO.Reports.DAO.IDAOReportTemplate":
-                        dataMap = (T)(new DAOReportTemplateOra() as T);
+                        dataMap = new DAOReportTemplateOra() as T;
                         break;
                     case "EVDANO.Reports.DAO.IDAOTemplateSeries":
-                        dataMap = (T)(new DAOTemplateSeriesOra() as T);
+                        dataMap = new DAOTemplateSeriesOra() as T;
                         break;
                 }
             }
