@@ -159,7 +159,7 @@ namespace EVDANO.Reports
                     {
                         throw new FileNotFoundException("未找到报表文件：" + fileName);
                     }
-                    return factory.Load(cachePath, (string)null);
+                    return factory.Load(cachePath, null);
                 }
 
                 template = CacheServerRepTemplate.Current.GetLatestRep(rep_name);
@@ -175,7 +175,7 @@ namespace EVDANO.Reports
             {
                 throw new FileNotFoundException("未找到报表文件：" + fileName);
             }
-            return factory.Load(filePath, (string)null);
+            return factory.Load(filePath, null);
         }
 
         public ReportController GetReportController(string rep_name, string ser_name)
